@@ -18,7 +18,7 @@ namespace VALDATRO.UserProfileFilters
         private string TYPENAME_DSMLOBJECT = "Microsoft.Office.Server.UserProfiles.Synchronization.DSMLObject";
         private string TYPENAME_DSMLATTRIB = "Microsoft.Office.Server.UserProfiles.Synchronization.DSMLAttribute";
 
-        private string UPSYNC_ASSEMBLY_PATH = @"C:\Windows\assembly\GAC_MSIL\Microsoft.Office.Server.UserProfiles.Synchronization\14.0.0.0__71e9bce111e9429c\Microsoft.Office.Server.UserProfiles.Synchronization.dll";
+        private string UPSYNC_ASSEMBLY_PATH = Environment.GetEnvironmentVariable("UPSYNC_ASSEMBLY_PATH") ?? @"C:\Windows\assembly\GAC_MSIL\Microsoft.Office.Server.UserProfiles.Synchronization\14.0.0.0__71e9bce111e9429c\Microsoft.Office.Server.UserProfiles.Synchronization.dll";
 
         /// <summary>
         /// Load up the types we'll need from the Synchronization assembly.

@@ -45,7 +45,7 @@ namespace VALDATRO.UserProfileFilters
         private string TYPENAME_FILTERSETCONDITION = "Microsoft.Office.Server.UserProfiles.Synchronization.FilterSetCondition";
         private string TYPENAME_FILTERSET = "Microsoft.Office.Server.UserProfiles.Synchronization.FilterSet";
         private string TYPENAME_EXCLUSIONFILTEROPERATOR = "Microsoft.Office.Server.UserProfiles.Synchronization.ExclusionFilterOperator";
-        private string UPSYNC_ASSEMBLY_PATH = @"C:\Windows\assembly\GAC_MSIL\Microsoft.Office.Server.UserProfiles.Synchronization\14.0.0.0__71e9bce111e9429c\Microsoft.Office.Server.UserProfiles.Synchronization.dll";
+        private string UPSYNC_ASSEMBLY_PATH = Environment.GetEnvironmentVariable("UPSYNC_ASSEMBLY_PATH") ?? @"C:\Windows\assembly\GAC_MSIL\Microsoft.Office.Server.UserProfiles.Synchronization\14.0.0.0__71e9bce111e9429c\Microsoft.Office.Server.UserProfiles.Synchronization.dll";
 
         /// <summary>
         /// Constructor.

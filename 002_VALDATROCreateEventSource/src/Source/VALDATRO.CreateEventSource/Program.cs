@@ -70,6 +70,10 @@ namespace VALDATRO.CreateEventSource
                                     EventLog.DeleteEventSource(category);
                                 }
                             }
+                            else
+                            {
+                                Program.RemoveCategory(dacStore, category, areaName);
+                            }
                         }
 
                         Console.WriteLine("Event Log: Event Log Name = {0}; Exist = {1}",
