@@ -7,4 +7,5 @@ if ! command -v mono >/dev/null || ! command -v fastcgi-mono-server4 >/dev/null 
 fi
 [ -x .tools/pwsh/pwsh ] || dotnet tool install PowerShell --version 7.6.10 --tool-path .tools/pwsh
 dotnet build VALDATRO.slnx
+stubs/HostSite/start.sh
 dotnet test VALDATRO.slnx --no-build

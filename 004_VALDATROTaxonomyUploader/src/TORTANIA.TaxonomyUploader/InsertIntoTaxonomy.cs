@@ -175,11 +175,11 @@ namespace VALDATRO.TaxonomyUploader
             {
                 if (set != null)
                 {
-                    result = set.CreateTerm(name, 1033);
+                    result = set.CreateTerm(name, 1043);
                 }
                 else
                 {
-                    result = term.CreateTerm(name, 1033);
+                    result = term.CreateTerm(name, 1043);
                 }
             }
 
