@@ -1,10 +1,10 @@
+<%-- Stand-in for a SharePoint web part page. Mono's WebPart cannot draw its own frame, so each part is drawn
+     here as a zone's chrome would: its child controls, or, for the refinement panel, its own render. --%>
 <%@ Page Language="C#" %>
 <%@ Import Namespace="System.Xml" %>
 <%@ Import Namespace="System.Web.UI.WebControls.WebParts" %>
 <%@ Import Namespace="Microsoft.Office.Server.Search.WebControls" %>
 <script runat="server">
-    // Stand-in for a SharePoint web part page. Mono's WebPart cannot draw its own frame, so each part is drawn
-    // here as a zone's chrome would: its child controls, or, for the refinement panel, its own render.
     protected override void OnInit(EventArgs e)
     {
         base.OnInit(e);

@@ -1,9 +1,9 @@
+<%-- Stand-in for SharePoint's field-edit page: it loads the field type's editor, calls InitializeWithField on first
+     load and OnSaveChange on save, updates the field and shows its schema. The list's fields live while the site runs. --%>
 <%@ Page Language="C#" %>
 <%@ Import Namespace="Microsoft.SharePoint" %>
 <%@ Import Namespace="Microsoft.SharePoint.WebControls" %>
 <script runat="server">
-    // Stand-in for SharePoint's field-edit page: it loads the field type's editor, calls InitializeWithField on first
-    // load and OnSaveChange on save, updates the field and shows its schema. The list's fields live while the site runs.
     private static readonly SPFieldCollection fields = CreateFields();
     private VALDATRO.CustomFieldTypes.AdvancedComputedField field;
     private IFieldEditor editor;

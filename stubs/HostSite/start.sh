@@ -15,7 +15,7 @@ cp "$root"/006_VALDATROCustomFieldTypes/src/VALDATRO.CustomFieldTypes/AdvancedCo
 sed "s|@SITE@|$site|g" "$root/stubs/HostSite/nginx.conf" > "$site/nginx.conf"
 
 pkill -f fastcgi-mono-server4 || true
-[ -f "$site/nginx.pid" ] && kill "$(cat "$site/nginx.pid")" 2>/dev/null || true
+pkill -f "nginx -c .*/.site/nginx.conf" || true
 sleep 1
 cd "$site"
 MONO_EVENTLOG_TYPE=local:$site/eventlog SP_STATE_FILE=$site/state.xml \
