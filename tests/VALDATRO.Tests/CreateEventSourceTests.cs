@@ -38,8 +38,8 @@ namespace VALDATRO.Tests
         public void AddOfASecondCategoryKeepsTheFirst()
         {
             this.Run("ADD", "http://localhost/", "VALDATRO", "Webpart");
-            string listing = this.Run("ADD", "http://localhost/", "VALDATRO", "Timer");
-            Assert.Contains("Category Count = 2\n\tCategory[0] Name = Webpart\n\tCategory[1] Name = Timer\n", listing);
+            string listing = this.Run("ADD", "http://localhost/", "valdatro", "Timer");
+            Assert.Contains("SP: Area Name = VALDATRO; Category Count = 2\n\tCategory[0] Name = Webpart\n\tCategory[1] Name = Timer\n", listing);
         }
 
         [Fact]

@@ -34,7 +34,7 @@ namespace VALDATRO.Tests
         public void CsvUploadImportsTermSetsTermsAndLabels()
         {
             string stamp = Guid.NewGuid().ToString("N").Substring(0, 8);
-            Upload("terms.csv", "Kleuren " + stamp + ",,1043:Rood;1033:Red\n,,1043:Rood;1033:Red,1043:Donkerrood;1033:Dark red\n,,1043:Blauw;1033:Blue\nVormen " + stamp + ",,1043:Rond;1033:Round\n");
+            Upload("terms.csv", "Kleuren " + stamp + ",,1043:Rood;1033:Red\n,,1043:Rood;1033:Red,1043:Donkerrood;1033:Dark red\n,,1043:Blauw;1033:Blue,\nVormen " + stamp + ",,1043:Rond;1033:Round\n");
 
             XElement group = XDocument.Load(CreateEventSourceTests.Root + ".site/state.xml").Descendants("group").Single(g => (string)g.Attribute("name") == "Site Collection");
             XElement colours = group.Elements("termset").Single(s => (string)s.Attribute("name") == "Kleuren " + stamp);
@@ -58,9 +58,10 @@ namespace VALDATRO.Tests
         {
             string panel = WebUtility.HtmlDecode(new WebForm("Default.aspx").Html.Split(new[] { "<pre>" }, StringSplitOptions.None)[1].Split(new[] { "</pre>" }, StringSplitOptions.None)[0]);
             XElement[] filters = XElement.Parse(panel).Descendants("Filter").ToArray();
-            // Filters: a label, and a long site-scoped (-1) label cut to 13 characters; MoreFilters: the Name for an empty label.
-            Assert.Equal(new[] { "Amsterdam", "North Holland...", "Utrecht", "Word" }, filters.Select(f => (string)f.Element("Value")));
-            Assert.Equal(new[] { "Amsterdam", null, "Utrecht", null }, filters.Select(f => (string)f.Element("Tooltip")));
+            // Filters: a label, and a long site-scoped (-1) label cut to 13 characters; MoreFilters: the Name for an empty label,
+            // and the guid of a term that is no longer in the store, as it came.
+            Assert.Equal(new[] { "Amsterdam", "North Holland...", "Utrecht", "0d6f5e4c3b2a49188776655443322110", "Word" }, filters.Select(f => (string)f.Element("Value")));
+            Assert.Equal(new[] { "Amsterdam", null, "Utrecht", null, null }, filters.Select(f => (string)f.Element("Tooltip")));
         }
     }
 }

@@ -42,7 +42,7 @@ namespace VALDATRO.TaxonomyUploader
                         temp.Language.Add(0, list[i][j]);
                         
                     }
-                    else if (j > 1)
+                    else if (j > 1 && list[i][j] != string.Empty)
                     {
                         Dictionary<int, string> langStrings = GetLanguages(list[i][j]); 
 

@@ -131,7 +131,7 @@ namespace VALDATRO.CreateEventSource
             }
             else
             {
-                areaIndex = areaCollection.IndexOf(areaCollection.First(o => o.Name.Equals(areaName)));
+                areaIndex = areaCollection.IndexOf(areaCollection.First(o => o.Name.Trim().ToUpper() == areaName.Trim().ToUpper()));
                 if (areaCollection[areaIndex].DiagnosticsCategories.Count(o => o.Name.Equals(categoryName)) == 0)
                 {
                     areaCollection[areaIndex].DiagnosticsCategories.Add(new DiagnosticsCategory(categoryName));

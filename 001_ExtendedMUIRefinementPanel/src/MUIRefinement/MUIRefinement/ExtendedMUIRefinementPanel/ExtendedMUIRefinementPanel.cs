@@ -103,6 +103,10 @@ namespace MUIRefinement.ExtendedMUIRefinementPanel
               
                 // Grab the term for the guid
                 Term t = sess.GetTerm(new Guid(extractedGuid));
+                if (t == null)
+                {
+                    return;
+                }
 
                 // I don't know why this happens but the default label is sometimes empty for labels that aren't custom!
                 string defaultLabel = string.Empty;
