@@ -9,7 +9,7 @@ templates=$www/_CONTROLTEMPLATES
 mkdir -p "$www/bin" "$templates/VALDATRO.TaxonomyUploader/TaxonomyImporter" "$site/eventlog" "$site/tmp"
 cp "$root"/stubs/HostSite/{web.config,*.aspx,refinement.xml} "$www/"
 find "$root"/00[1-6]_* -path '*/bin/Debug/net48/*.dll' -exec cp {} "$www/bin/" \;
-cp "$root"/004_VALDATROTaxonomyUploader/src/VALDATRO_TaxonomyUploader/TaxonomyImporter/TaxonomyImporterUserControl.ascx "$templates/VALDATRO.TaxonomyUploader/TaxonomyImporter/"
+cp "$root"/004_VALDATROTaxonomyUploader/src/VALDATRO.TaxonomyUploader/TaxonomyImporter/TaxonomyImporterUserControl.ascx "$templates/VALDATRO.TaxonomyUploader/TaxonomyImporter/"
 cp "$root"/006_VALDATROCustomFieldTypes/src/VALDATRO.CustomFieldTypes/AdvancedComputedFieldEditor.ascx "$templates/"
 [ -f "$site/state.xml" ] || cp "$root/stubs/HostSite/seed-state.xml" "$site/state.xml"
 sed "s|@SITE@|$site|g" "$root/stubs/HostSite/nginx.conf" > "$site/nginx.conf"

@@ -14,11 +14,11 @@ namespace Cmdlets.Tests
         private static PowerShell Run(string script)
         {
             Environment.SetEnvironmentVariable("UPSYNC_ASSEMBLY_PATH", Root + "stubs/Synchronization/bin/Debug/netstandard2.0/Microsoft.Office.Server.UserProfiles.Synchronization.dll");
-            string module = Root + "008_Australia/src/bin/Debug/netstandard2.0/";
+            string module = Root + "008_VALDATROUserProfileFiltersPowerShell/src/bin/Debug/netstandard2.0/";
             PowerShell ps = PowerShell.Create(System.Management.Automation.Runspaces.InitialSessionState.CreateDefault2());
             ps.AddScript("Import-Module '" + module + "VALDATRO.UserProfileFilters.PowerShell.dll'\n"
                 + "$null = [Reflection.Assembly]::LoadFrom('" + module + "Microsoft.Office.Server.UserProfiles.dll')\n"
-                + "$c = [Microsoft.Office.Server.UserProfiles.Connection]::new('" + Root + "008_Australia/sample-dsml.xml')\n" + script);
+                + "$c = [Microsoft.Office.Server.UserProfiles.Connection]::new('" + Root + "008_VALDATROUserProfileFiltersPowerShell/sample-dsml.xml')\n" + script);
             return ps;
         }
 
