@@ -155,10 +155,10 @@ namespace VALDATRO.UserProfileFilters
             Type gType = typeof(List<>);
             object gList = ReflectionHelper.CreateGeneric(gType, FilterSetConditionType);
 
-            IList xx = gList as IList;
+            IList list = gList as IList;
             foreach (object cond in filterConditionsList)
             {
-                xx.Add(cond);
+                list.Add(cond);
             }
 
             return fs.Invoke(f, new object[] { gList , _cdObjectType});

@@ -39,10 +39,7 @@ namespace VALDATRO.UserProfileFilters.PowerShell
             if (string.IsNullOrEmpty(Operator))
                 throw new ArgumentNullException("Operator is null");
 
-            Filters.FilterSetOperator helper =
-                (Filters.FilterSetOperator)Enum.Parse(typeof(Filters.FilterSetOperator), this.Operator, true);
-                
-            return helper;
+            return (Filters.FilterSetOperator)Enum.Parse(typeof(Filters.FilterSetOperator), this.Operator, true);
         }
     }
 }

@@ -44,10 +44,7 @@ namespace VALDATRO.UserProfileFilters.PowerShell
             if (string.IsNullOrEmpty(Operator))
                 throw new ArgumentNullException("Operator is null");
 
-            Filters.FilterOperator helper =
-                (Filters.FilterOperator)Enum.Parse(typeof(Filters.FilterOperator), this.Operator, true);
-
-            return helper;
+            return (Filters.FilterOperator)Enum.Parse(typeof(Filters.FilterOperator), this.Operator, true);
         }
     }
 }

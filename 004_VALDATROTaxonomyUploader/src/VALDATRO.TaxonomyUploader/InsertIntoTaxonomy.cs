@@ -136,8 +136,7 @@ namespace VALDATRO.TaxonomyUploader
 
         private void AddChildTerm(Term term, MyTerm MyTerm)
         {
-            Term newTerm = null;
-            newTerm = (GetChildTerm(MyTerm.Language[1043], term, null));
+            Term newTerm = GetChildTerm(MyTerm.Language[1043], term, null);
             SetTermLanguages(newTerm, MyTerm);
             if (MyTerm.HasChilderen())
             {
@@ -186,13 +185,13 @@ namespace VALDATRO.TaxonomyUploader
             return result;
         }
 
-        private TermSet GetTermSet(string title, Group termSet)
+        private TermSet GetTermSet(string title, Group group)
         {
             TermSet resultSet = null;
             // does term set exist
-            if (termSet.TermSets.Count != 0)
+            if (group.TermSets.Count != 0)
             {
-                foreach (TermSet temp in termSet.TermSets)
+                foreach (TermSet temp in group.TermSets)
                 {
                     if (string.Equals(temp.Name, title))
                     {
@@ -202,12 +201,12 @@ namespace VALDATRO.TaxonomyUploader
                 }
                 if (resultSet == null)
                 {
-                    resultSet = termSet.CreateTermSet(title);
+                    resultSet = group.CreateTermSet(title);
                 }
             }
             else
             {
-                resultSet = termSet.CreateTermSet(title);
+                resultSet = group.CreateTermSet(title);
             }
             return resultSet;
         }

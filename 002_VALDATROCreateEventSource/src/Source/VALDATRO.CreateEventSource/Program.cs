@@ -42,37 +42,37 @@ namespace VALDATRO.CreateEventSource
                         
                         DiagnosticsAreaCollection dacStore = new DiagnosticsAreaCollection(configManager);
 
-                        string category = string.Empty;
                         string areaName = string.Empty;
+                        string categoryName = string.Empty;
 
                         if (opType.ToUpper() == "ADD" && args.Length >= 4)
                         {
-                            category = args[2];
-                            areaName = args[3];
+                            areaName = args[2];
+                            categoryName = args[3];
 
-                            Program.AddArea(dacStore, category, areaName);
+                            Program.AddArea(dacStore, areaName, categoryName);
 
                             // Registers any new DiagnosticAreas that have been added to the configuration since the last time the method was called.
                             DiagnosticsAreaEventSource.EnsureConfiguredAreasRegistered();
                         }
                         if (opType.ToUpper() == "REMOVE" && args.Length >= 3)
                         {
-                            category = args[2];
+                            areaName = args[2];
                             if (args.Length >= 4)
                             {
-                                areaName = args[3];
+                                categoryName = args[3];
                             }
-                            if (string.IsNullOrEmpty(areaName))
+                            if (string.IsNullOrEmpty(categoryName))
                             {
-                                Program.RemoveArea(dacStore, category);
-                                if (EventLog.SourceExists(category))
+                                Program.RemoveArea(dacStore, areaName);
+                                if (EventLog.SourceExists(areaName))
                                 {
-                                    EventLog.DeleteEventSource(category);
+                                    EventLog.DeleteEventSource(areaName);
                                 }
                             }
                             else
                             {
-                                Program.RemoveCategory(dacStore, category, areaName);
+                                Program.RemoveCategory(dacStore, areaName, categoryName);
                             }
                         }
 

@@ -41,7 +41,7 @@ namespace VALDATRO.TaxonomyUploader.TaxonomyImporter
                 using (SPSite webrootSite = new SPSite(SPContext.Current.Site.Url))
                 {
                     TaxonomySession session = new TaxonomySession(webrootSite, false); // get taxonomy information
-                    TermStore Store = session.TermStores[dwlTermStore.SelectedValue.ToString()]; // get a specific term store
+                    TermStore Store = session.TermStores[dwlTermStore.SelectedValue]; // get a specific term store
                     FillGroups(Store);
                 }
             }

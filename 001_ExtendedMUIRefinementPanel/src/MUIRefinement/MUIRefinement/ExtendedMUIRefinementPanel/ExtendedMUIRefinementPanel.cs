@@ -109,8 +109,7 @@ namespace MUIRefinement.ExtendedMUIRefinementPanel
                 }
 
                 // I don't know why this happens but the default label is sometimes empty for labels that aren't custom!
-                string defaultLabel = string.Empty;
-                defaultLabel = t.GetDefaultLabel(CultureInfo.CurrentUICulture.LCID);
+                string defaultLabel = t.GetDefaultLabel(CultureInfo.CurrentUICulture.LCID);
 
                 if (defaultLabel.Length > 14)
                 {
